@@ -13,11 +13,11 @@ namespace Plugin.LogEventSinks {
 
         public void Emit(LogEvent logEvent) {
             var message = logEvent.RenderMessage(_formatProvider);
-            // Error maps to Error, with the exception when one is attached; Information maps to
-            // Info; every other level, including Debug and Fatal, goes to Warn.
-            if(logEvent.Level == LogEventLevel.Error && logEvent.Exception != null) {
+            // Error and Fatal map to Error, with the exception when one is attached; Information
+            // maps to Info; every other level, including Debug, goes to Warn.
+            if(logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null) {
                 PluginContext.Log.Error(message, logEvent.Exception);
-            } else if(logEvent.Level == LogEventLevel.Error) {
+            } else if(logEvent.Level >= LogEventLevel.Error) {
                 PluginContext.Log.Error(message);
             } else if(logEvent.Level == LogEventLevel.Information) {
                 PluginContext.Log.Info(message);

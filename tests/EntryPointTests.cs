@@ -1,4 +1,3 @@
-using Plugin;
 using Plugin.Extensions;
 using Resto.Front.Api;
 using Sentry;
